@@ -9,7 +9,7 @@ static class Program
     static int Main(string[] args)
     {
         var parser = Parser.Default.ParseArguments<Arguments>(args);
-        var result = -1;
+        var result = ReturnCodes.UnknownError;
 
         parser.WithParsed(parsedArguments =>
         {
